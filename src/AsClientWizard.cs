@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using System.Runtime.InteropServices;
+using System.Security.Cryptography.X509Certificates;
 using Styx.Controls.Wizard;
 using Styx.Crypto.X509Certificates;
 using Microsoft.Win32;
