@@ -388,6 +388,7 @@ namespace Styx.AS.Client.Wizard
             rk.SetValue(Resource.REGKEY_VALUE_ENCRYPT, Convert.ToInt32(st.Encrypt), Microsoft.Win32.RegistryValueKind.DWord);
             rk.SetValue(Resource.REGKEY_VALUE_SILENT, Convert.ToInt32(st.Silent), Microsoft.Win32.RegistryValueKind.DWord);
             if ((st.Encrypt) && (encryptCert != null)) rk.SetValue(Resource.REGKEY_VALUE_CRYPTCERTNUM, encryptCert.SerialNumber);
+            rk.Close();
         }
 
         public void RegOLE()
@@ -475,6 +476,9 @@ namespace Styx.AS.Client.Wizard
         {
             gbEncrypt.Enabled = cbEncrypt.Checked;
             st.Encrypt = cbEncrypt.Checked;
+            // While the page shows, Next follows the rule applied on entering it; Init sets the box
+            // before any page shows.
+            if (pageEncrypt.Visible) ASClientWiz.NextEnabled = !(cbEncrypt.Checked && (encryptCert == null));
         }
 
         private void btEncryptBrowse_Click(object sender, System.EventArgs e)

@@ -105,7 +105,12 @@ namespace Styx.AS.Client.Wizard.Tests
             next.PerformClick();
             Assert.True(Field<WizardPage>(wizard, "pageEncrypt").Visible);
             Assert.False(next.Enabled);
-            Field<CheckBox>(wizard, "cbEncrypt").Checked = false;
+            CheckBox encrypt = Field<CheckBox>(wizard, "cbEncrypt");
+            encrypt.Checked = false;
+            Assert.True(next.Enabled);
+            encrypt.Checked = true;
+            Assert.False(next.Enabled);
+            encrypt.Checked = false;
             WizardButton(wizard, "btBack").PerformClick();
             next.PerformClick();
             Assert.True(next.Enabled);
