@@ -3,7 +3,6 @@ using System.Text;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
 using Styx.Controls.Wizard;
-using Styx.Crypto.X509Certificates;
 using Microsoft.Win32;
 
 

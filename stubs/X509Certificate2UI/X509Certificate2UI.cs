@@ -1,11 +1,13 @@
 // Stand-in: Mono's X509Certificate2UI.SelectFromCollection throws NotImplementedException, and on
 // Windows it is the system's certificate picker. This plain Windows Forms dialog lists the given
 // certificates and returns the one chosen; the rest of the certificate code is the framework's.
+// It stands in the framework's namespace in place of System.Security.dll, which the program does
+// not reference.
 using System.Drawing;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
 
-namespace Styx.Crypto.X509Certificates
+namespace System.Security.Cryptography.X509Certificates
 {
     public enum X509SelectionFlag
     {
