@@ -134,7 +134,7 @@ namespace Styx.AS.Client.Wizard
             this.btSignBrowse.TabIndex = 1;
             this.btSignBrowse.Text = "...";
             this.btSignBrowse.UseVisualStyleBackColor = true;
-            this.btSignBrowse.Click += new System.EventHandler(this.tbSignBrowse_Click);
+            this.btSignBrowse.Click += new System.EventHandler(this.btSignBrowse_Click);
             // 
             // tbSignName
             // 
@@ -430,7 +430,7 @@ namespace Styx.AS.Client.Wizard
             return certificates[0];
         }
 
-        private void tbSignBrowse_Click(object sender, System.EventArgs e)
+        private void btSignBrowse_Click(object sender, System.EventArgs e)
         {
             X509Store store = new X509Store("MY", StoreLocation.CurrentUser);
             // OpenExistingOnly makes the open fail rather than create a missing store.
